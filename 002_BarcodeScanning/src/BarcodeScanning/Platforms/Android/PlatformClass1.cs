@@ -1,0 +1,6 @@
+namespace BarcodeScanning
+{
+    public class PlatformClass1
+    {
+    }
+}

@@ -1,0 +1,48 @@
+using Microsoft.Maui.Controls;
+using Microsoft.Maui.Controls.Xaml;
+
+namespace ValnoFen.MarkupExtention.TranslateDB
+{
+    [ContentProperty("Text")]
+    public class TranslateExtension : IMarkupExtension
+    {
+        public string? Text { get; set; }
+
+        public TranslateExtension()
+        {
+        }
+
+        public object? ProvideValue(IServiceProvider serviceProvider)
+        {
+            if (Text == null)
+                return "";
+
+            TextLabel textLabel = Support.dbContext.FindWithQuery<TextLabel>($"select * from {TextLabel.TableName} where Control=?", Text);
+
+            if (textLabel == null)
+                return "???";
+            else
+                return textLabel.Text;
+        }
+
+        public string? GetTranslation(string control)
+        {
+            TextLabel textLabel = Support.dbContext.FindWithQuery<TextLabel>($"select * from {TextLabel.TableName} where Control=?", control);
+
+            if (textLabel == null)
+                return null;
+            else
+                return textLabel.Text;
+        }
+
+        public string? GetTranslation(string control, string defaultText)
+        {
+            TextLabel textLabel = Support.dbContext.FindWithQuery<TextLabel>($"select * from {TextLabel.TableName} where Control=?", control);
+
+            if (textLabel == null)
+                return defaultText;
+            else
+                return textLabel.Text;
+        }
+    }
+}
