@@ -3,7 +3,6 @@ using Renvetro.Data;
 using Renvetro.Helpers;
 using Renvetro.RESTService;
 using Renvetro.RESTService.Input;
-using ScanBarcode.Barcode;
 using Syncfusion.Maui.ListView;
 
 namespace Renvetro.ActivityPages;

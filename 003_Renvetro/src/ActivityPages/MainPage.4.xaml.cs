@@ -10,7 +10,7 @@ public partial class MainPage : ContentPage
         InitializeComponent();
 
         
-        lvHeader.ItemTemplate = new DataTemplate(() =>
+        lvBoxes.ItemTemplate = new DataTemplate(() =>
         {
             var lbPasboxSignal = new Label
             {
@@ -108,7 +108,7 @@ public partial class MainPage : ContentPage
                     new Label
                     {
                         Style = (Style) Application.Current.Resources ["LabelLVHeader"],
-                        Text = AppData.TranslationService.Translate("NPONR"),
+                        Text = Helpers.Common.Translate("NPONR"),
                           VerticalOptions = LayoutOptions.Center
                     },
                     new Label
@@ -124,7 +124,7 @@ public partial class MainPage : ContentPage
                     {
                         Margin = new Thickness(5, 0, 0, 0),
                         Style = (Style) Application.Current.Resources ["LabelLVHeader"],
-                        Text = AppData.TranslationService.Translate("SN"),
+                        Text = Helpers.Common.Translate("SN"),
                       VerticalOptions = LayoutOptions.Center
                     },
                     new Label
@@ -174,7 +174,6 @@ public partial class MainPage : ContentPage
     }
     protected override bool OnBackButtonPressed()
     {
-        Application.Current.MainPage = new MenuPage();
         return true;
     }
 }

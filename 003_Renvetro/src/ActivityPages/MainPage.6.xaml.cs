@@ -1,9 +1,3 @@
-using Pas.MobileUtils;
-using Pas.Services;
-using Pas.Services.Startup;
-using Pas.Services.TrainingLoop;
-using Support.Extentions;
-using PasSupport.Resx;
 using ValnoFen.MarkupExtention.TranslateDB;
 using Microsoft.Maui.Controls.Xaml;
 using Syncfusion.Maui.ListView;
@@ -15,14 +9,8 @@ using Pushwoosh;
 
 namespace Renvetro.ActivityPages;
 
-[DesignTimeVisible(false)]
 public partial class MainPage : ContentPage
 {
-    public MainPage()
-    {
-        InitializeComponent();
-    }
-
     private ViewCell CreateActivityCell()
     {
         var stack = new StackLayout

@@ -1,7 +1,6 @@
 using Microsoft.Maui.Devices;
 using Microsoft.Maui.Devices.Sensors;
 using Microsoft.Maui.Dispatching;
-using Pas.BusinessLogicLayer;
 using Renvetro.Data;
 using Renvetro.Helpers;
 using Renvetro.ORM;
@@ -435,7 +434,7 @@ public partial class MainPage : ContentPage
         App.pushProvider.pushNotificationEventArgs = null;
         await  this.ShowPushNotification(e);
         bool forceReload = pageContent == PageContent.FlightDetailsFullScreen || pageContent == PageContent.Flights;
-        await LoadFlightsAndSelectedFlightDetails(forceReload, 0.0);
+        await LoadFlights(forceReload, 0.0);
 
     }
 
@@ -454,7 +453,7 @@ public partial class MainPage : ContentPage
         }
         await this.ShowPushNotification(e);
         bool forceReload = pageContent == PageContent.FlightDetailsFullScreen || pageContent == PageContent.Flights;
-        await LoadFlightsAndSelectedFlightDetails(forceReload, 0.0);
+        await LoadFlights(forceReload, 0.0);
         
     }
 

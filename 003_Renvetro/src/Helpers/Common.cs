@@ -7,7 +7,6 @@ using ProAppsCore.WPApp.Base;
 using ProAppsCore.Logging;
 
 using ValnoFen.MarkupExtention.TranslateDB;
-using Renvetro.Resources.Localization;
 using Microsoft.Maui.Networking;
 
 using Renvetro.Data;

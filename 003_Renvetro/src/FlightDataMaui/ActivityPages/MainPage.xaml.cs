@@ -1,5 +1,4 @@
 using Microsoft.Maui.Graphics.Text;
-using Renvetro.ActivityPages.Popups;
 using Renvetro.Helpers;
 using Renvetro.ORM;
 using ProAppsCore.WPApp.Base;

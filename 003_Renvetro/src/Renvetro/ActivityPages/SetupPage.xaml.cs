@@ -9,11 +9,8 @@ using Microsoft.Maui.Graphics;
 using Microsoft.Maui.Dispatching;
 
 using Renvetro.Helpers;
-using Pas.ViewModels;
-using ValnoFen.Classes;
-using ValnoFen.DataModel;
-using ValnoFen.Control;
 using ValnoFen.MarkupExtention;
+using TranslateDB = ValnoFen.MarkupExtention.TranslateDB;
 
 namespace Renvetro.ActivityPages;
 
@@ -34,7 +31,7 @@ public partial class SetupPage : ContentPage
 
                 RESTService.RestHandler restHandler = new(tbServiceUrl.Text);
 
-                ProAppsCore.WPApp.Base.ModuleResult br = await restHandler.GetRevisionAsync(exeTest: true);
+                ProAppsCore.WPApp.Base.ModuleResult br = await restHandler.GetRevisionAsync(useClientFailOver: true);
                 if (br.statusCode != 0)
                 {
                     await DisplayAlert("Error", br.status, "Confirm");

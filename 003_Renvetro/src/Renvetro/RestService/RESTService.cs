@@ -7,7 +7,6 @@ using System.Threading.Tasks;
 using Input = Renvetro.RESTService.Input;
 using Newtonsoft.Json;
 using ProAppsCore.Logging;
-using Renvetro.Helpers.ViewModels;
 using Renvetro.Helpers;
 
 namespace Renvetro.RESTService

@@ -1,5 +1,3 @@
-using ValnoFen.DBModel;
-using ValnoFen.Interfaces;
 using ValnoFen.MarkupExtention.TranslateDB;
 using System;
 using System.Threading.Tasks;

@@ -3,7 +3,7 @@ using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.Controls.Shapes;
 using Microsoft.Maui.Devices;
 using Microsoft.Maui.Layouts;
-using BeldeNiaCore.Logging;
+using ProAppsCore.Logging;
 using ZXing.Net.Maui;
 
 namespace BarcodeScanning.CameraScsanning

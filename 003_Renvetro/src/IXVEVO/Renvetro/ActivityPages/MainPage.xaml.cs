@@ -3,14 +3,13 @@ namespace Renvetro.ActivityPages;
     using System.ComponentModel;
     using ValnoFen.MarkupExtention.TranslateDB;
     using ProAppsCore;
-    using Pushwoosh;
     using PushwooshSDK.DotNet;
     using Syncfusion.Maui.Core;
     using Syncfusion.Maui.ListView;
 
     public partial class MainPage : ContentPage
     {
-        public DataTemplate LoadDataTemplate()
+        public DataTemplate LoadDetailDataTemplate()
         {
             return new DataTemplate(() =>
             {

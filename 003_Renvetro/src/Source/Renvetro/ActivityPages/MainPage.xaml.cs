@@ -2,26 +2,16 @@ using System.Collections.ObjectModel;
 using Syncfusion.Maui.ListView;
 using ValnoFen;
 using ValnoFen.MarkupExtention.TranslateDB;
-using Pas.Core;
-using Pas.MyServices;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Maui.Controls.Xaml;
-using NetworkWraper;
 
 namespace Renvetro.ActivityPages;
 
 public partial class MainPage : ContentPage
 {
-    private Func<Result<List<GetStatusActionPlanDto>>> _getDataAction;
-    public ObservableCollection<ObjectWrapper> NotificationsWrapper { get; set; } = new();
     private readonly Image? _callImage;
     private readonly List<SwipeItem> _swipeItemsBottom;
     private readonly List<SwipeItem> _swipeItemsTop;
-    public MainPage()
-    {
-        InitializeComponent();
-    }
-
     private DataTemplate CreateClockingItemTemplate()
     {
         return new DataTemplate(() =>

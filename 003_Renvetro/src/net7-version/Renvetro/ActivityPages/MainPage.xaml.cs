@@ -16,7 +16,6 @@ using Syncfusion.Maui.ListView;
 using System.Runtime.CompilerServices;
 using static System.Net.Mime.MediaTypeNames;
 using Renvetro.ORM;
-using Pas.Services;
 using System.Globalization;
 using Renvetro.RESTService.Objects;
 
@@ -402,7 +401,7 @@ public partial class MainPage : ContentPage
 
             App.logger.LogInfo("Payed account, load flights");
 
-            await LoadFlightsAndSelectedFlightDetails(true);
+            await LoadFlights(true);
             StartPasboxRefreshTimer();
             StartSpeedRefreshTimer();
             ShowPageContent(PageContent.Flights);
@@ -707,149 +706,6 @@ public partial class MainPage : ContentPage
                 lvBoxes.ScrollTo(foundBox, Microsoft.Maui.Controls.ScrollToPosition.End, true);
             }
             gridPasBoxMulti.BackgroundColor = Color.FromArgb(hexColor);
-        }
-    }
-
-    private async Task<StatusResult> LoadFlightsAndSelectedFlightDetails(bool updateDetailsUI, double secondsToDelay = 0)
-    {
-        var flightInput = new FlightInput()
-        {
-            DeviceID = App.appSettings.DeviceID,
-            UserID = App.appSettings.UserID,
-            LanguageID = App.appSettings.languageID,
-            FlightID = App.appSettings.SelectedFlightID,
-            DateFrom = null,
-            DateTo = null,
-            KindOfActivityID = (int?)App.appSettings.TrackKindOfActivityID
-        };
-
-        var result = new FlightResult();
-        try
-        {
-            if (App.appSettings.IsRunningInDummyMode)
-            {
-                result =await DummyRestService.SearchFlightsAndGetDetailsAsync(flightInput);
-            }
-            else
-            {
-                result = await restClient.SearchFlightsAndGetDetailsAsync(flightInput);
-            }
-            if (result.statusCode != 0)
-            {
-                return result;
-            }
-
-            {
-                bool _RaceIsDifferent = false;
-                int trainingRaceID = result.SelectedFlight != null && result.SelectedFlight.TrainingRace != null ? result.SelectedFlight.TrainingRace.ID : 0;
-
-                bool isDifferentFlight = App.appSettings.TrainingRaceID != trainingRaceID;
-                if (isDifferentFlight)
-                {
-                    App.appSettings.TrainingRaceID = trainingRaceID;
-                    App.dbContext.Execute($"delete from {AirbeatSettings.TableName}");
-                }
-                else
-                {
-                    if (lbTrainingRace.Text == null || result.SelectedFlight.TrainingRace.Name != lbTrainingRace.Text.Trim())
-                    {
-                        _RaceIsDifferent = true;
-                        App.appSettings.TrainingRaceID = result.SelectedFlight.TrainingRace.ID;
-                    }
-                }
-
-                Common.SelectedFlight = result.SelectedFlight;
-
-                if (Common.SelectedFlight != null)
-                {
-
-                    App.appSettings.SelectedFlightAllFlightVersions = Common.SelectedFlight.AllFlightVersions ?? false;
-                    App.appSettings.SelectedFlightID = Common.SelectedFlight.ID;
-                    if (Common.SelectedFlight.MapRelatedStatisticsPack != null)
-                        Common.SelectedFlight.MapRelatedStatisticsPack.Coordinates = null;
-                    if (Common.SelectedFlight.TrainingRace != null && Common.SelectedFlight.TrainingRace.TimeChartPack != null)
-                        Common.SelectedFlight.TrainingRace.TimeChartPack.Coordinates = null;
-                    appSettings.SelectedFlightBikeID = (Common.SelectedFlight.KindOfActivityID == (int?)KindOfActivityEnum.CYCLING ? Common.SelectedFlight.BikeID : null);
-                    appSettings.SelectedFlightRunShoeID = (Common.SelectedFlight.KindOfActivityID == (int?)KindOfActivityEnum.RUNNING ? Common.SelectedFlight.RunShoeID : null);
-
-                    App.dbContext.Delete<Flight>(Common.SelectedFlight.ID);
-                    App.dbContext.Insert(Common.SelectedFlight);
-                }
-                else
-                {
-                    App.appSettings.SelectedFlightAllFlightVersions = false;
-                    App.appSettings.SelectedFlightID = null;
-                    appSettings.SelectedFlightBikeID = null;
-                    appSettings.SelectedFlightRunShoeID = null;
-
-                    App.dbContext.ExecuteScalar<int>($"delete from {Flight.TableName} where flight.ID=?", App.appSettings.SelectedFlightID);
-                }
-                App.dbContext.ExecuteScalar<int>($"delete from {Flight.TableName} where not flight.ID=?", App.appSettings.SelectedFlightID);
-
-                if (result.Depots != null)
-                {
-                    Common.EmptyTable(Depot.TableName);
-                    App.dbContext.InsertAll(result.Depots, true);
-                }
-
-                Task.Run(async () =>
-                {
-                    if (secondsToDelay > 0)
-                        await Task.Delay((int)(1000 * secondsToDelay));
-
-                    if (updateDetailsUI)
-                    {
-
-                        MainThread.BeginInvokeOnMainThread(async () =>
-                        {
-                            if (isDifferentFlight)
-                            {
-                                rbMapModus.IsChecked = true;
-                                rbDetailModus.IsChecked = false;
-                                rbBoxModus.IsChecked = false;
-
-                            }
-
-                            if (result.SelectedFlights != null && result.SelectedFlights.Count > 0)
-                                lvFlights.ItemsSource = result.SelectedFlights;
-                            if (Common.SelectedFlight != null)
-                            {
-                                UpdateDetails(Common.SelectedFlight, !isDifferentFlight, _RaceIsDifferent);
-                                if (Common.SelectedFlight.DeviceData.Count > 0)
-                                {
-                                    lvFlights.SelectedItem = Common.SelectedFlight;
-
-                                }
-                                else
-                                {
-                                    lvFlights.SelectedItem = null;
-                                    if (!App.appSettings.SelectedFlightAllFlightVersions)
-                                    {
-                                        await this.DisplayAlert(Common.Translate("Info"), Common.Translate("NoSelectedFlightHasNoTracks"), Common.Translate("OK"));
-                                    }
-                                }
-                            }
-                            else
-                            {
-                                lvFlights.SelectedItem = null;
-                                UpdateDetails(null, false, false);
-                            }
-                        });
-                    }
-                });
-            }
-
-            return result;
-        }
-        catch (Exception exp)
-        {
-            App.logger.LogError($"exp", exp);
-            this.ShowErrorAlert($"{exp.Message}\nProbeer opnieuw.");
-            return new StatusResult
-            {
-                statusCode = -2,
-                status = exp.Message
-            };
         }
     }
 

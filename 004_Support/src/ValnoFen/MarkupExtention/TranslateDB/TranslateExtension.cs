@@ -35,12 +35,12 @@ namespace ValnoFen.MarkupExtention.TranslateDB
                 return textLabel.Text;
         }
 
-        public string? GetTranslation(string control, string defaultText)
+        public string? GetTranslation(string control, string defaultValue)
         {
             TextLabel textLabel = Support.dbContext.FindWithQuery<TextLabel>($"select * from {TextLabel.TableName} where Control=?", control);
 
             if (textLabel == null)
-                return defaultText;
+                return defaultValue;
             else
                 return textLabel.Text;
         }
