@@ -98,7 +98,7 @@ public class BootLoginTests : AppTest
         Login("jan.peeters", "wrong", "Belgie");
         Assert.True(ConsoleScreen.WaitUntil(() => ConsoleScreen.Alerts.Count == 1));
         Assert.Equal("Error", ConsoleScreen.Alerts[0].Title);
-        Assert.EndsWith("(MP-BTLC)", ConsoleScreen.Alerts[0].Message);
+        Assert.Equal("Wrong password for user 'jan.peeters'.(MP-BTLC)", ConsoleScreen.Alerts[0].Message);
         ConsoleScreen.Ok();
 
         ConsoleScreen.OnUi(() => ConsoleScreen.Find<Picker>("pkCountry").SelectedIndex = -1);
