@@ -249,7 +249,7 @@ namespace BarcodeScanning
                     int scanType = 1;
                     if (Options.ScanMultiple)
                         scanType = 2;
-                    scanIntent.PutExtra("SCAN_TYPE ", scanType);
+                    scanIntent.PutExtra("SCAN_TYPE", scanType);
                     Application.Context.SendBroadcast(scanIntent);
                 }
             });
