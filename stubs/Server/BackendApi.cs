@@ -186,7 +186,8 @@ namespace Renvetro.Backend
                 case "DEPOTS":
                     return new { statusCode = 0, status = "OK", Depots = data.Depots.Where(d => user.DepotIDs.Contains(d.ID)).ToList() };
                 case "BOXES":
-                    return new { statusCode = 0, status = "OK", Boxes = user.Boxes };
+                    // a user without a box gets no list, as the app expects (Boxes == null)
+                    return new { statusCode = 0, status = "OK", Boxes = user.Boxes?.Count > 0 ? user.Boxes : null };
                 case "FLIGHTS":
                     return new { statusCode = 0, status = "OK", Flights = FlightsOf(user).Select(FlightOut).ToList() };
                 case "FLDETAILS":

@@ -151,6 +151,11 @@ public partial class MainPage : ContentPage
     void OnTapGestureRecognizerImageFilterTapped(object sender, EventArgs args)
     {
         StopRaceStartTimerRefreshTimer();
+        if (pageContent == PageContent.Flights)
+        {
+            // the depots that the login stored
+            lvDepots.ItemsSource = App.dbContext.Table<Depot>().ToList();
+        }
         ShowPageContent(pageContent == PageContent.Flights ? PageContent.FilterTraining : PageContent.Flights);
     }
 
