@@ -86,7 +86,7 @@ public abstract class AppTest
 
     /// <summary>
     /// The test's own calls put the app in the licensed, logged-in state of the user (behind the licence checks):
-    /// settings written, the user's depots stored, flights loaded and shown.
+    /// settings written, flights loaded and shown.
     /// </summary>
     protected void LoggedIn(string userId)
     {
