@@ -1,5 +1,5 @@
 // Stand-in for the device's screen (MAUI cannot be had on this machine; there is no renderer): walks the visible
-// page's element tree to find elements by x:Name and to write as text what the page shows.
+// page's element tree to find elements by x:Name (or AutomationId) and to write as text what the page shows.
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
@@ -25,7 +25,10 @@ namespace Microsoft.Maui.Hosting
                 CollectScopes(page);
         }
 
-        /// <summary>The element registered under the name: in the page's scope first, then in the scopes of rows and cells.</summary>
+        /// <summary>
+        /// The element registered under the name: in the page's scope first, then in the scopes of rows and cells;
+        /// else the element whose AutomationId is the name (elements made in code have no x:Name).
+        /// </summary>
         public object Find(string name)
         {
             foreach (var scope in scopes)
@@ -34,8 +37,10 @@ namespace Microsoft.Maui.Hosting
                 if (found != null)
                     return found;
             }
-            return null;
+            return page == null ? null : Descendants(page).FirstOrDefault(e => e.AutomationId == name);
         }
+
+        static IEnumerable<Element> Descendants(Element element) => ChildrenOf(element).SelectMany(child => Descendants(child).Prepend(child));
 
         public string Render()
         {
@@ -85,7 +90,8 @@ namespace Microsoft.Maui.Hosting
             if (element is VisualElement visual && !visual.IsVisible)
                 return;
             int childDepth = depth;
-            names.TryGetValue(element, out var name);
+            if (!names.TryGetValue(element, out var name))
+                name = element.AutomationId;
             var value = ValueOf(element);
             if (element != page && (name != null || !string.IsNullOrEmpty(value)))
             {
