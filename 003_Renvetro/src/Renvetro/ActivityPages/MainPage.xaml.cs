@@ -113,6 +113,8 @@ public partial class MainPage : ContentPage
     {
         base.OnAppearing();
 
+        var returnedFrom = returningFrom;
+        returningFrom = ReturningFromPage.None;
         if (isFirstTimeAppearing)
         {
             lvFlights.ItemTemplate = new DataTemplate(LoadDataTemplate);
@@ -122,7 +124,7 @@ public partial class MainPage : ContentPage
             isFirstTimeAppearing = false;
             await InitializeApplication();
         }
-        else if (returningFrom == ReturningFromPage.AboutPage && IsLogoutActivated)
+        else if (returnedFrom == ReturningFromPage.AboutPage && IsLogoutActivated)
         {
             IsLogoutActivated = false;
             StopPasboxRefreshTimer();
@@ -134,12 +136,10 @@ public partial class MainPage : ContentPage
             App.logger.LogInfo("User logged out");
             ShowPageContentForLogin();
         }
-        else if (returningFrom == ReturningFromPage.SetupPage)
+        else if (returnedFrom == ReturningFromPage.SetupPage)
         {
-            returningFrom = ReturningFromPage.None;
             await InitPart2();
         }
-        returningFrom = ReturningFromPage.None;
     }
 
     async void OnTapGestureRecognizerImageTitleTapped(object sender, EventArgs args)
