@@ -156,7 +156,7 @@ namespace Renvetro.Backend
             var requestedData = string.IsNullOrEmpty(input?.RequestedData) ? null : input.RequestedData;
             lock (requests)
             {
-                requests.Add(new RequestRecord(DateTime.Now, request.Method, path, httpStatus, requestedData, statusCode));
+                requests.Add(new RequestRecord(DateTime.Now, request.Method, path, httpStatus, requestedData, statusCode, input?.DeviceID));
             }
             Console.WriteLine($"{request.Method} {path} {httpStatus}"
                 + (requestedData == null ? "" : " " + requestedData)

@@ -31,6 +31,11 @@ namespace Renvetro
             appSettings = json == null ? new ApplicationSettings() : JsonConvert.DeserializeObject<ApplicationSettings>(json);
             logger.IsInfoLogged = appSettings.IsInfoLogged;
             logger.IsErrorLogged = appSettings.IsErrorLogged;
+            if (string.IsNullOrEmpty(appSettings.ClientID))
+            {
+                appSettings.ClientID = Guid.NewGuid().ToString();
+                SaveAllProperties();
+            }
 
             Common.CreateTables();
             Common.SetBootDefaults(true);

@@ -23,12 +23,11 @@ public class PageJobsTests : AppTest
 
     static string LastAlert => ConsoleScreen.Alerts[^1].Message;
 
-    /// <summary>Logged in (licensed, with a client ID and help), the About page open.</summary>
+    /// <summary>Logged in (licensed, with help), the About page open.</summary>
     void OpenAbout(int roleBits = 0)
     {
         StartApp(s =>
         {
-            s.ClientID = "CLNT-0001-WXYZ";
             s.HelpContent = "https://help.example.com/renvetro";
             s.RoleLevel |= roleBits;
         });
@@ -41,8 +40,13 @@ public class PageJobsTests : AppTest
     public void AboutShowsIdsAndOpensHelpPrivacyLogsSettingsSetupAndLogsOut()
     {
         OpenAbout(8 | 1024);
+        string clientId = Settings.ClientID; // given by the app's first start, and stored
+        Assert.True(Guid.TryParse(clientId, out _));
+        Assert.Contains(clientId, Preferences.Default.Get("ApplicationSettings", ""));
         Assert.Contains("[DEVI][TSET]", Html());
-        Assert.Contains("[CLNT][WXYZ]", Html());
+        Assert.Contains($"[{clientId[..4]}][{clientId[^4..]}]", Html());
+        Assert.True(Visible("BtnPrivacyPolicy"));
+        Assert.Empty(ConsoleScreen.UnhandledExceptions);
         Assert.DoesNotContain("InstallationID", Html());
 
         ConsoleScreen.Click("BtnHelp");
@@ -68,7 +72,7 @@ public class PageJobsTests : AppTest
         ConsoleScreen.Tap("imageTitle");
         ConsoleScreen.OnUi(() => Settings.RoleLevel |= 4);
         ConsoleScreen.Tap("imageTitle");
-        Assert.Contains("CLNT-0001-WXYZ", Html());
+        Assert.Contains(clientId, Html());
         Assert.Contains("InstallationID", Html());
 
         ConsoleScreen.Click("BtnLogout");

@@ -103,12 +103,14 @@ public class RestJobsTests : AppTest
     public void CheckReportsTheExpiryAndControlReachesTheServer()
     {
         StartApp(s => s.IsSimulatingLoggingAPI = false);
-        var check = Run(RESTApi.CheckAsync);
-        Assert.Equal((500, "Exception 0x301215096140"), (check.statusCode, check.status));
-
+        Settings.LoggingServiceURL = Server.BaseAddress + "control/api/";
         int calls = Calls("Control");
         Assert.Equal(0, Run(RESTApi.ControlAsync).statusCode);
         Assert.Equal(calls + 1, Calls("Control"));
+        Assert.Contains(Server.Requests, r => r.Path == "/control/api/Control" && r.DeviceID == Settings.DeviceID);
+
+        var check = Run(RESTApi.CheckAsync);
+        Assert.Equal((500, "Exception 0x301215096140"), (check.statusCode, check.status));
         Settings.IsSimulatingLoggingAPI = true;
         Assert.Equal(0, Run(RESTApi.ControlAsync).statusCode);
         Assert.Equal(calls + 1, Calls("Control"));

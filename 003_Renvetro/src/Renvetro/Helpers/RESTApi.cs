@@ -200,6 +200,7 @@ namespace Renvetro.Helpers
                         PushAppCode = App.appSettings.PushAppCode,
                         PushToken = App.appSettings.PushToken
                     };
+                    CreateRestHandler();
                     result = await service.ControlAsync(input);
                     if (result.statusCode != 0)
                     {
