@@ -14,6 +14,12 @@ namespace Renvetro.Tests.App;
 /// </summary>
 public sealed class BackendFixture : IDisposable
 {
+    /// <summary>
+    /// Here the backend shares the app's thread pool, and each RestHandler call blocks a pool thread until the
+    /// backend answers (RestSharp's synchronous Execute): threads from the start keep the two from starving each other.
+    /// </summary>
+    static BackendFixture() => ThreadPool.SetMinThreads(32, 32);
+
     public BackendServer Server { get; } = BackendServer.StartAsync().GetAwaiter().GetResult();
 
     public void Dispose() => Server.Dispose();
