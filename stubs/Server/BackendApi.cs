@@ -9,7 +9,7 @@ using System.Text.RegularExpressions;
 namespace Renvetro.Backend
 {
     /// <summary>A request the server answered.</summary>
-    public record RequestRecord(DateTime Time, string Method, string Path, int HttpStatus, string RequestedData, int? StatusCode, string DeviceID = null);
+    public record RequestRecord(DateTime Time, string Method, string Path, int HttpStatus, string RequestedData, int? StatusCode, string DeviceID);
 
     /// <summary>A successful login.</summary>
     public record LoginRecord(string UserID, string DeviceID, string PushToken, string PushHardwareID, bool IsAutoLogin);
