@@ -150,7 +150,7 @@ public partial class MainPage : ContentPage
         catch (Exception ex)
         {
             result.status = ex.Message + "(MP-LFDT)";
-            result.statusCode = 0;
+            result.statusCode = 1;
             trainingDetails?.Clear();
             App.logger.LogError("MP - LFDT", ex);
             await DisplayAlert(Common.Translate("Error", "Error"), result.status, Common.Translate("OK", "OK"));
@@ -208,7 +208,7 @@ public partial class MainPage : ContentPage
         catch (Exception ex)
         {
             result.status = ex.Message + "(MP-LR)";
-            result.statusCode = 0;
+            result.statusCode = 1;
             extraDetails?.Clear();
             App.logger.LogError("MP - MP-LR", ex);
         }

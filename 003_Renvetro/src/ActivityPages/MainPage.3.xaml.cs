@@ -25,7 +25,7 @@ namespace Renvetro.ActivityPages
             string message = $"Devicemodel ({DeviceInfo.Model}) with iOS version {DeviceInfo.Current.VersionString} not supported, to continue upgrade your OS version. Application will be terminated.";
             await DisplayAlert ("Info", message, "OK");
             StopPushRegisteredTimer ();
-            throw new Exception ("message");
+            throw new Exception (message);
         }
 
 

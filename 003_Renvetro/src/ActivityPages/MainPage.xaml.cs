@@ -70,7 +70,7 @@ public partial class MainPage : ContentPage
         catch (Exception ex)
         {
             result.status = ex.Message + "(MP-PSTR)";
-            result.statusCode = 0;
+            result.statusCode = 1;
             App.logger.LogError("MP - PSTR", ex, "", "ProcessStartTrainingRace");
             await this.DisplayAlert(Common.Translate("Error"), result.status, Common.Translate("OK"));
         }
@@ -213,6 +213,8 @@ public partial class MainPage : ContentPage
         }
         catch (Exception ex)
         {
+            App.logger.LogError("MP - Delete", ex);
+            _ = DisplayAlert(Common.Translate("Error"), ex.Message, Common.Translate("OK"));
         }
 
         //Reset Swipeoffset
@@ -245,7 +247,7 @@ public partial class MainPage : ContentPage
     {
         try
         {
-            String countryCode;
+            String countryCode = null;
             if (App.appSettings.IsMultiUserMode && pageContent == PageContent.Login)
             {
                 if (!String.IsNullOrEmpty(enUserName.Text) && !String.IsNullOrEmpty(enPassword.Text))
@@ -386,7 +388,7 @@ public partial class MainPage : ContentPage
                 convertedCountryName = "?";
             }
            
-            country = countries.Where(c => c.Name == convertedCountryName).FirstOrDefault();
+            country = countries.Where(c => countryCode != null ? c.Code == countryCode : c.Name == convertedCountryName).FirstOrDefault();
             if (country == null)
             {
                 App.logger.LogError($"Manual login for user:{this.enUserName.Text} fails. Reason : {pkCountry.SelectedItem} is not in loaded countries list");

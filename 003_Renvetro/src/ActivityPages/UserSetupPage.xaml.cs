@@ -114,6 +114,7 @@ public partial class UserSetupPage : ContentPage
     {
         if (isFirstTimeAppearing)
         {
+            isFirstTimeAppearing = false;
             if (lbTitle.FontSize >= App.appSettings.maxTitleLabelFontSize) { lbTitle.FontSize = App.appSettings.maxTitleLabelFontSize; }
             tblView.IsVisible = false;
             try
@@ -170,7 +171,6 @@ public partial class UserSetupPage : ContentPage
 
             SetCommunicationBusy(false);
         }
-        isFirstTimeAppearing = false;
 
     }
 

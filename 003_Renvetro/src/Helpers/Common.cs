@@ -137,7 +137,7 @@ namespace Renvetro.Helpers
                         }
 
                        // force to use new pool list
-                        if (App.appSettings.IsURLPoolLoadedFromServer)
+                        if (App.appSettings.IsURLPoolLoadedFromServer || App.appSettings.URLPoolIndex >= App.appSettings.URLPool.Count)
                         {
                             lock(failoverResetLock)
                             {
@@ -328,7 +328,7 @@ namespace Renvetro.Helpers
                 {
                     return retValue;
                 }
-                var r = new Regex(@"[0-9]{6}$");
+                var r = new Regex(@"^[0-9]{6}$");
                 retValue = r.IsMatch(sample);
             }
             catch (Exception)
@@ -346,7 +346,7 @@ namespace Renvetro.Helpers
                 {
                     return retValue;
                 }
-                var r = new Regex(@"[A-Z]{1}[0-9]{7}$");
+                var r = new Regex(@"^[A-Z]{1}[0-9]{7}$");
                 retValue = r.IsMatch(userID);
             }
             catch (Exception)

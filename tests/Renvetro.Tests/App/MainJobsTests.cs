@@ -117,7 +117,7 @@ public class MainJobsTests : AppTest
         LoginUntilExpired("1234", "", "Belgie");
         Assert.Equal("B9000001", Server.Logins.Last().UserID);
         StartApp();
-        LoginUntilExpired("5678", "", "Nederland");
+        LoginUntilExpired("5678", "", "Belgie"); // the demo user's own country, whichever is picked
         Assert.Equal("N9000002", Server.Logins.Last().UserID);
     }
 
@@ -202,7 +202,7 @@ public class MainJobsTests : AppTest
     }
 
     [Fact]
-    public void R9_TrainingRaceStartsAndTheClockTicks()
+    public async Task R9_TrainingRaceStartsAndTheClockTicks()
     {
         LoggedInWithDepots();
         ConsoleScreen.Tap("imageFilter");
@@ -211,6 +211,11 @@ public class MainJobsTests : AppTest
         Assert.Equal("Fout", ConsoleScreen.Alerts.Single().Title);
         ConsoleScreen.Ok();
         Assert.Equal("--:--:--", Text("lbTrainingRaceStartTime"));
+        var failed = ConsoleScreen.OnUi(() => (Task<ProAppsCore.WPApp.Base.StatusResult>)typeof(MainPage).GetMethod("ProcessStartTrainingRace", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Page, null));
+        Assert.True(ConsoleScreen.WaitUntil(() => ConsoleScreen.Alerts.Count == 1));
+        ConsoleScreen.Ok();
+        Assert.True(ConsoleScreen.WaitUntil(() => failed.IsCompleted));
+        Assert.NotEqual(0, (await failed).statusCode);
 
         ConsoleScreen.Select("lvDepots", 1);
         ConsoleScreen.Click("btnStartTrainingRace");

@@ -1,3 +1,4 @@
+using System.Reflection;
 using Microsoft.Maui.Hosting;
 using PushwooshSDK.DotNet.Core;
 using Renvetro.ActivityPages;
@@ -139,6 +140,17 @@ public class PageJobsTests : AppTest
         var sent = Renvetro.App.dbContext.ExecuteScalar<string>("select Body from LogData where Method='SaveDataAsync' and Body like '%UserSettings%'");
         Assert.Contains("Nieuwsberichten", sent);
         Assert.DoesNotContain("\"ID\":0", sent);
+
+        // a second layout pass while the settings load: the switches are added once
+        ConsoleScreen.OnUi(() =>
+        {
+            var page = new UserSetupPage();
+            Current.Navigation.PushAsync(page);
+            ((EventHandler)typeof(Page).GetField("LayoutChanged", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(page))(page, EventArgs.Empty);
+        });
+        ConsoleScreen.Settle();
+        Assert.Equal(5, ConsoleScreen.OnUi(() => ConsoleScreen.Find<TableSection>("tblSectionPush").Count));
+        ConsoleScreen.Tap("imageBack");
 
         // a server error: its alert, then back
         ConsoleScreen.Click("BtnSetup");

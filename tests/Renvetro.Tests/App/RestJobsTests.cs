@@ -148,6 +148,10 @@ public class RestJobsTests : AppTest
         Assert.Equal(0, Settings.URLPoolIndex);
         Assert.False(Settings.failOver.IsActiv);
 
+        // a failed login logs no password
+        Run(() => new RestHandler(dead).LoginAsync(new Renvetro.RESTService.Input.LoginInput { UserName = "jan.peeters", Password = "Duif2024" }));
+        Assert.Equal(0, Renvetro.App.dbContext.ExecuteScalar<int>("select count(*) from LogData where Body like '%Duif2024%'"));
+
         ConsoleScreen.NetworkAvailable = false;
         result = Revision(live);
         Assert.Equal((200, "Geen netwerkverbinding."), (result.statusCode, result.status));
@@ -168,6 +172,12 @@ public class RestJobsTests : AppTest
         Assert.Equal(Colors.Red.ToString(), ColorOf(0, true));
         Assert.Equal(Colors.White.ToString(), ColorOf(1, false));
         Assert.Equal(3, DualColorConverter.colorSet.Count);
+
+        // the pool not taken from the server: an index past the new pool starts again at its first URL
+        Settings.IsURLPoolLoadedFromServer = false;
+        Settings.URLPoolIndex = 2;
+        Apply(new Settings { MainServiceUrl = "http://m/", Alias1ServiceUrl = "http://a1/", RoleLevel = 5 });
+        Assert.Equal("http://m/", Settings.ActiveServiceURL);
 
         // root settings: high bits and logging only
         Apply(new Settings { MainServiceUrl = "http://root/", Alias1ServiceUrl = "http://log/", RoleLevel = 32768 | 1024 | 2048 | 1, nrDaysToKeepLogging = 3, LogActions = new List<LogAction> { new LogAction("Login", true) }, TrainingColor = null });

@@ -69,7 +69,7 @@ namespace Renvetro.RESTService
                         App.appSettings.URLPoolIndex = 0;
                         App.appSettings.failOver.ResetValues();
                         client = null;
-                        client = new RestClient(App.appSettings.URLPool[App.appSettings.URLPoolIndex]);
+                        client = new RestClient(url = App.appSettings.URLPool[App.appSettings.URLPoolIndex]);
                         App.logger.LogInfo("Failover max time exceeded(ClientID:" + ID + "), return to MainServiceURL: " + App.appSettings.ActiveServiceURL);
                     }
                 }
@@ -120,8 +120,8 @@ namespace Renvetro.RESTService
                     {
                         result.doRetry = true;
                         client = null;
-                        client = new RestClient(App.appSettings.URLPool[App.appSettings.URLPoolIndex]);
                         App.logger.LogInfo($"Failover from - Index:{startIndex}, URL:{url}");
+                        client = new RestClient(url = App.appSettings.URLPool[App.appSettings.URLPoolIndex]);
                         App.logger.LogInfo($"Failover to - Index:{App.appSettings.URLPoolIndex}, URL:{App.appSettings.URLPool[App.appSettings.URLPoolIndex]}");
                     }
                     else
@@ -392,7 +392,7 @@ namespace Renvetro.RESTService
                     await Task.Run(() =>
                     {                        
                         RestResponse response = client.Execute(request, CancellationToken.None);
-                        failoverResult = CheckAndProcessClientFailOver(response, useClientFailOver, jsonData);
+                        failoverResult = CheckAndProcessClientFailOver(response, useClientFailOver, null);
                         if (failoverResult.statusCode == 0)
                         {
                             result = JsonConvert.DeserializeObject<Result.LoginResult>(response.Content, microsoftDateFormatSettings);

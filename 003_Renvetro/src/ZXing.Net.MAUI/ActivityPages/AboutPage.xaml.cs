@@ -235,6 +235,7 @@ public partial class AboutPage : ContentPage
 
     private async void AboutPage_LayoutChanged(object sender, EventArgs e)
     {
+        LayoutChanged -= AboutPage_LayoutChanged;
         if (DeviceInfo.Current.Platform == DevicePlatform.Android )
         {
             // add fallback for android in case OnAppearing doesn't work
@@ -244,6 +245,9 @@ public partial class AboutPage : ContentPage
 
     protected async override void OnAppearing()
     {
+        // on android the first layout pass after appearing sets the page up once
+        LayoutChanged -= AboutPage_LayoutChanged;
+        LayoutChanged += AboutPage_LayoutChanged;
         if (DeviceInfo.Current.Platform != DevicePlatform.Android)
         {
             await InitializeUI(true);

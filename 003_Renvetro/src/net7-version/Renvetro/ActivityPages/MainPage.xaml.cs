@@ -202,7 +202,7 @@ public partial class MainPage : ContentPage
                     var loginInput = new LoginInput()
                     {
                         UserID = App.appSettings.UserID,
-
+                        UserName = App.dbContext.FindWithQuery<SavedUser>($"select * from {SavedUser.TableName} where UserID=?", App.appSettings.UserID)?.UserName,
                         CountryCode = App.appSettings.countryCode,
                         LanguageID = App.appSettings.languageID,
                         DeviceID = App.appSettings.DeviceID,
