@@ -69,9 +69,10 @@ public class AndroidTests : SupportTest
         int started = AndroidDevice.StartedActivities.Count;
         try
         {
-            // Not asked below SDK 30, nor when the access is there.
+            // Not asked below SDK 30, nor when the access is there: granted.
             AndroidDevice.SdkInt = BuildVersionCodes.Q;
             specials.RequestManageExternalAccessPermission();
+            Assert.True(PlatformSpecials.IsExternalAccessPermissionGranted);
             AndroidDevice.SdkInt = BuildVersionCodes.R;
             AndroidDevice.IsExternalStorageManager = true;
             specials.RequestManageExternalAccessPermission();
@@ -85,6 +86,10 @@ public class AndroidTests : SupportTest
             // The settings screen's result reaches PlatformSpecials through the activity.
             Assert.False(AndroidDevice.AnswerActivityResult(4, Result.Ok));
             Assert.False(PlatformSpecials.IsExternalAccessPermissionGranted);
+            Assert.True(AndroidDevice.AnswerActivityResult(3, Result.Canceled)); // back without granting
+            Assert.False(PlatformSpecials.IsExternalAccessPermissionGranted);
+            specials.RequestManageExternalAccessPermission();
+            AndroidDevice.IsExternalStorageManager = true;
             Assert.True(AndroidDevice.AnswerActivityResult(3, Result.Ok));
             Assert.True(PlatformSpecials.IsExternalAccessPermissionGranted);
         }

@@ -21,6 +21,7 @@ namespace Support
         {
             const int ResultCodeRequestManageExternalAccessPermission = 3;
 
+            isExternalAccessPermissionGranted = (int)Build.VERSION.SdkInt < 30 || Android.OS.Environment.IsExternalStorageManager;
             if ((int)Build.VERSION.SdkInt >= 30 && !Android.OS.Environment.IsExternalStorageManager)
             {
                 var uri = Android.Net.Uri.Parse("package:" + Microsoft.Maui.ApplicationModel.AppInfo.Current.PackageName);
@@ -36,7 +37,7 @@ namespace Support
 
             if (requestCode == ResultCodeRequestManageExternalAccessPermission)
             {
-                isExternalAccessPermissionGranted = true;
+                isExternalAccessPermissionGranted = Android.OS.Environment.IsExternalStorageManager;
             }
         }
     }
