@@ -82,6 +82,8 @@ namespace BarcodeScanning
         {
             if (contextWrapper != null)
                 contextWrapper.UnregisterReceiver(receiver);
+            contextWrapper = null;
+            isAttached = false;
         }
 
         public bool IsScannerAttached()
