@@ -22,7 +22,7 @@ namespace Support
             const int ResultCodeRequestManageExternalAccessPermission = 3;
 
             isExternalAccessPermissionGranted = (int)Build.VERSION.SdkInt < 30 || Android.OS.Environment.IsExternalStorageManager;
-            if ((int)Build.VERSION.SdkInt >= 30 && !Android.OS.Environment.IsExternalStorageManager)
+            if (!isExternalAccessPermissionGranted)
             {
                 var uri = Android.Net.Uri.Parse("package:" + Microsoft.Maui.ApplicationModel.AppInfo.Current.PackageName);
                 var intent = new Intent(Android.Provider.Settings.ActionManageAppAllFilesAccessPermission, uri);
