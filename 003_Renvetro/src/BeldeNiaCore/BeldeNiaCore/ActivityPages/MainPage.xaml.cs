@@ -1,5 +1,0 @@
-namespace Renvetro.ActivityPages;
-
-public partial class MainPage : ContentPage
-{
-}
