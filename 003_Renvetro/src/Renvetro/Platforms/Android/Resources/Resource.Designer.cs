@@ -1,21 +1,12 @@
 #pragma warning disable 1591
 
-namespace Renvetro
-{
-	public partial class Resource
-	{
-		public partial class Style
-		{
-
-			static Style()
-			{
-				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
-			}
-
-			private Style()
-			{
-			}
-		}
-	}
+namespace Renvetro {
+    
+    
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Android.Build.Tasks", "13.1.99.94")]
+    public partial class Resource {
+        static Resource() {
+            global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+        }
+    }
 }
-#pragma warning restore 1591
