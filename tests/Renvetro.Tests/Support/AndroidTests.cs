@@ -6,7 +6,7 @@ using ValnoFen.Helpers.Location;
 using ValnoFen.Platforms.Android;
 using Xunit;
 using AndroidLocation = Android.Locations.Location;
-using PlatformSpecials = Support.PlatfoPlatformSpecials;
+using PlatformSpecials = Support.PlatformSpecials;
 
 namespace Renvetro.Tests.Support;
 

@@ -10,7 +10,7 @@ namespace Renvetro
         protected override void OnActivityResult(int requestCode, Result resultCode, Intent data)
         {
             base.OnActivityResult(requestCode, resultCode, data);
-            global::Support.PlatfoPlatformSpecials.OnActivityResult(requestCode, resultCode, data);
+            global::Support.PlatformSpecials.OnActivityResult(requestCode, resultCode, data);
         }
     }
 }

@@ -5,7 +5,7 @@ using Android.App;
 
 namespace Support
 {
-    public class PlatfoPlatformSpecials
+    public class PlatformSpecials
     {
         static bool isExternalAccessPermissionGranted = false;
 
