@@ -44,10 +44,10 @@ public class AndroidTests : SupportTest
     }
 
     [Fact]
-    public void LocationListenerReportsFixesAsGalnoLia()
+    public void LocationListenerReportsFixesAsLocationData()
     {
         var listener = new LocationListener("gps");
-        var fixes = new List<GalnoLia>();
+        var fixes = new List<LocationData>();
         listener.LocationUpdated += (s, e) => fixes.Add(e.Location);
         var fix = new AndroidLocation("gps") { Latitude = 50.85, Longitude = 4.35, Bearing = -90, Speed = 12.5f, Accuracy = 4, VerticalAccuracyMeters = 30 };
 

@@ -114,7 +114,7 @@ namespace ValnoFen.Platforms.Android
             lastLocation = location;
             if (LocationUpdated != null)
             {
-                GalnoLia galnoLia = new GalnoLia
+                LocationData locationData = new LocationData
                 {
                     Latitude = location.Latitude,
                     Longitude = location.Longitude,
@@ -126,13 +126,13 @@ namespace ValnoFen.Platforms.Android
                 };
                 try
                 {
-                    galnoLia.VerticalAccuracy = location.VerticalAccuracyMeters / 10f;
+                    locationData.VerticalAccuracy = location.VerticalAccuracyMeters / 10f;
                 }
                 catch (Exception)
                 {
-                    galnoLia.VerticalAccuracy = 0;
+                    locationData.VerticalAccuracy = 0;
                 }
-                LocationUpdated(this, new LocationEventArgs(galnoLia));
+                LocationUpdated(this, new LocationEventArgs(locationData));
             }
             global::Android.Util.Log.Info(TAG, "LocationChanged: " + location);
         }

@@ -3,7 +3,7 @@ namespace ValnoFen.Helpers.Location
     /// <summary>
     /// One position fix of the device.
     /// </summary>
-    public class GalnoLia
+    public class LocationData
     {
         public double Latitude { get; set; }
         public double Longitude { get; set; }
@@ -17,9 +17,9 @@ namespace ValnoFen.Helpers.Location
 
     public class LocationEventArgs : EventArgs
     {
-        public GalnoLia Location { get; }
+        public LocationData Location { get; }
 
-        public LocationEventArgs(GalnoLia location)
+        public LocationEventArgs(LocationData location)
         {
             Location = location;
         }
