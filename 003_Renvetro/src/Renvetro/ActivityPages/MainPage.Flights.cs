@@ -55,8 +55,8 @@ namespace Renvetro.ActivityPages
                 }
 
                 // Wait until a running update has been processed
-                int fluttering = 0;
-                while (isUpdatingSpeed && fluttering++ < 20) {
+                int retryCount = 0;
+                while (isUpdatingSpeed && retryCount++ < 20) {
                     await Task.Delay(200);
                 }
                 if (lvFlights.SelectedItems == null) {

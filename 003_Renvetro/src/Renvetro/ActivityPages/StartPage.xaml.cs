@@ -6,7 +6,7 @@ namespace Renvetro.ActivityPages;
 
 public partial class StartPage : ContentPage
 {
-	bool IsFirstTimeAppearing { get; set; } = false;
+	bool HasAppeared { get; set; } = false;
 	public StartPage()
 	{
 		InitializeComponent();
@@ -17,9 +17,9 @@ public partial class StartPage : ContentPage
 
 	protected async override void OnAppearing()
 	{
-		if (IsFirstTimeAppearing == false)
+		if (HasAppeared == false)
 		{
-			IsFirstTimeAppearing = true;
+			HasAppeared = true;
 			var translator = new ValnoFen.MarkupExtention.TranslateDB.TranslateExtension();
 			// Ensure that the code is executed at least once after the OnAppearing event, if the network is not available give the user the option to try again
 			while (true)
