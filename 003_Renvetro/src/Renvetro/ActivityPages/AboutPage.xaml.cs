@@ -32,18 +32,15 @@ public partial class AboutPage : ContentPage
 
     private async void BtnPrivacyPolicy_Clicked(object sender, EventArgs e)
     {
-        var appSettings = App.appSettings;
-
-        await Browser.Default.OpenAsync(appSettings.PrivacyContent,
-            appSettings.IsUsingExternalBrowser ?
+        await Browser.Default.OpenAsync(App.appSettings.PrivacyContent,
+            App.appSettings.IsUsingExternalBrowser ?
             BrowserLaunchMode.External :
             BrowserLaunchMode.SystemPreferred);
     }
 
     private async void BtnSetup_Clicked(object sender, EventArgs e)
     {
-        var cs = new UserSetupPage();
-        await Navigation.PushAsync(cs, true);
+        await Navigation.PushAsync(new UserSetupPage(), true);
     }
 
     private void BtnLogout_Clicked(object sender, EventArgs e)
@@ -102,10 +99,9 @@ public partial class AboutPage : ContentPage
 
             foreach (var item in pnInfo.Children)
             {
-                View vw = (View)item;
-                if (vw is Button)
+                if (item is Button button)
                 {
-                    (vw as Button).FontSize = App.appSettings.buttonFontSize;
+                    button.FontSize = App.appSettings.buttonFontSize;
                 }
             }
 
@@ -157,8 +153,8 @@ public partial class AboutPage : ContentPage
 
         content.Append("<table align=\"center\" style=\"width:auto;\">");
         string str = App.appSettings.IsCompleteAppIDShown ?
-            (str = App.appSettings.DeviceID) :
-            (str = $"[{App.appSettings.DeviceID.Substring(0, 4)}][{App.appSettings.DeviceID.Substring(App.appSettings.DeviceID.Length - 4, 4)}]");
+            App.appSettings.DeviceID :
+            $"[{App.appSettings.DeviceID.Substring(0, 4)}][{App.appSettings.DeviceID.Substring(App.appSettings.DeviceID.Length - 4, 4)}]";
 
         string sDummy = translator.GetTranslation("AppDeviceID", defaultValue: "App ID");
         if (App.appSettings.IsRunningInDummyMode)
@@ -169,8 +165,8 @@ public partial class AboutPage : ContentPage
                 sDummy, str);
 
         str = App.appSettings.IsCompleteAppIDShown ?
-            (str = App.appSettings.ClientID) :
-            (str = $"[{App.appSettings.ClientID.Substring(0, 4)}][{App.appSettings.ClientID.Substring(App.appSettings.ClientID.Length - 4, 4)}]");
+            App.appSettings.ClientID :
+            $"[{App.appSettings.ClientID.Substring(0, 4)}][{App.appSettings.ClientID.Substring(App.appSettings.ClientID.Length - 4, 4)}]";
 
         string sClient = translator.GetTranslation("ClientID", defaultValue: "Client ID");
 
@@ -270,7 +266,6 @@ public partial class AboutPage : ContentPage
     async void OnTapGestureRecognizerImageLogoTapped(object sender, EventArgs args)
     {
         App.SaveAllProperties(nameof(OnTapGestureRecognizerImageLogoTapped));
-        var cs = new SetupPage();
-        await Navigation.PushAsync(cs, true);
+        await Navigation.PushAsync(new SetupPage(), true);
     }
 }

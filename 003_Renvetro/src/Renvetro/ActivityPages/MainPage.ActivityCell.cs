@@ -71,7 +71,7 @@ public partial class MainPage : ContentPage
     private Label CreateHeaderLabel(string textKey, int row, int column, int columnSpan, LayoutOptions? horizontalOptions = null)
     {
         var label = CreateGridLabel("LabelLVHeader", row, column, columnSpan, horizontalOptions);
-        label.Text = (string)((IMarkupExtension)new TranslateExtension { Text = textKey }).ProvideValue(null);
+        label.Text = (string)new TranslateExtension { Text = textKey }.ProvideValue(null);
         return label;
     }
 

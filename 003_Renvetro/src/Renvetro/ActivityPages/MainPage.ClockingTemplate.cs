@@ -81,5 +81,5 @@ public partial class MainPage : ContentPage
     }
 
     private static string Translate(string key) =>
-        (string)((IMarkupExtension)new TranslateExtension { Text = key }).ProvideValue(null!);
+        (string)new TranslateExtension { Text = key }.ProvideValue(null!);
 }

@@ -121,6 +121,6 @@ namespace Renvetro.ActivityPages;
 
         private static string TranslateText(string key)
         {
-            return (string)((IMarkupExtension)new TranslateExtension { Text = key }).ProvideValue(null);
+            return (string)new TranslateExtension { Text = key }.ProvideValue(null);
         }
     }

@@ -142,8 +142,6 @@ public partial class MainPage : ContentPage
 
     private void PkCountry_SelectedIndexChanged(object sender, EventArgs e)
     {
-        int selectedIndex = pkCountry.SelectedIndex;
-        object o = pkCountry.SelectedItem;
     }
 
     private void BtnAddLogin_Clicked(object sender, EventArgs e)
@@ -366,8 +364,7 @@ public partial class MainPage : ContentPage
             if (this.enUserName.Text == "gotosetup" && this.enPassword.Text == "<SERVICE_CODE>")
             {
                 returningFrom = ReturningFromPage.SetupPage;
-                SetupPage setupPage = new SetupPage();
-                await Navigation.PushAsync(setupPage, true);
+                await Navigation.PushAsync(new SetupPage(), true);
                 return;
 
             }

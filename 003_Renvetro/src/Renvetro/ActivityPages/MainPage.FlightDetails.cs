@@ -77,7 +77,7 @@ public partial class MainPage : ContentPage
         catch (Exception ex)
         {
             result.statusCode = 1;
-            result.status = result.status = ex.Message + "(MP-LFD)";
+            result.status = ex.Message + "(MP-LFD)";
         }
         return result;
     }

@@ -202,8 +202,7 @@ public partial class MainPage : ContentPage
 
         try
         {
-            string sDebugLocation = "Start PushProvider initialise";
-            App.logger.LogInfo(sDebugLocation);
+            App.logger.LogInfo("Start PushProvider initialise");
 
             IsPushProvider_PushRegisteredEventTriggered = false;
             App.pushProvider.PushAccepted += PushProvider_PushAccepted;
@@ -212,8 +211,7 @@ public partial class MainPage : ContentPage
             await App.pushProvider.Initialize();
 
             // Workaround because it seems OnPushRegistered is not firing when Application is running at first run.
-            sDebugLocation = "End PushProvider initialise";
-            App.logger.LogInfo(sDebugLocation);
+            App.logger.LogInfo("End PushProvider initialise");
             if (DeviceInfo.Platform == DevicePlatform.iOS && DeviceInfo.Current.DeviceType == DeviceType.Physical)
             {
                 StartPushRegisteredTimer();
@@ -244,8 +242,7 @@ public partial class MainPage : ContentPage
             StopPushRegisteredTimer();
         }
 
-        string sDebugLocation = "PushProvider_PushRegistered event is start processing";
-        App.logger.LogInfo(sDebugLocation);
+        App.logger.LogInfo("PushProvider_PushRegistered event is start processing");
         await InitPart2(); // All modes
     }
 }

@@ -130,7 +130,7 @@ public partial class SetupPage : ContentPage
         }
         else
         {
-            App.appSettings.URLPoolIndex = (int)iresult;
+            App.appSettings.URLPoolIndex = iresult;
         }
 
         App.appSettings.LoggingServiceURL = tbLoggingServiceURL.Text;
@@ -142,7 +142,7 @@ public partial class SetupPage : ContentPage
         }
         else
         {
-            App.appSettings.buttonFontSize = (int)iresult;
+            App.appSettings.buttonFontSize = iresult;
         }
 
         App.appSettings.TrainingColor = tbTrainingColor.Text;
