@@ -12,7 +12,7 @@ using Java.Interop;
 const string Builder = "Landroidx/navigation/NavOptions$Builder;";
 const string Entry = "Landroidx/navigation/NavBackStackEntry;";
 
-// N1: NavOptions built on the Java side, read through the binding.
+// NavOptions built on the Java side, read through the binding.
 IntPtr builder = JavaSide.New("androidx/navigation/NavOptions$Builder");
 JavaSide.Call(builder, "setLaunchSingleTop.(Z)" + Builder, true);
 JavaSide.Call(builder, "setPopUpTo.(Ljava/lang/String;ZZ)" + Builder, "start", true, false);
@@ -24,7 +24,7 @@ Console.WriteLine($"  singleTop={options.ShouldLaunchSingleTop()} restoreState={
 Console.WriteLine($"  popUpToRoute={options.PopUpToRoute} popUpToId=0x{options.PopUpToId:x} inclusive={options.IsPopUpToInclusive} saveState={options.ShouldPopUpToSaveState()}");
 Console.WriteLine($"  enterAnim=0x{options.EnterAnim:x} exitAnim={options.ExitAnim} popEnterAnim={options.PopEnterAnim} popExitAnim=0x{options.PopExitAnim:x}");
 
-// N3: the Java side makes the state and asks it for an entry: the managed CreateBackStackEntry answers.
+// The Java side makes the state and asks it for an entry: the managed CreateBackStackEntry answers.
 var state = Java.Lang.Object.GetObject<PrintingNavigatorState>(JavaSide.New("example/PrintingNavigatorState"), JniHandleOwnership.TransferLocalRef);
 IntPtr flights = JavaSide.New("androidx/navigation/NavDestination", "(Ljava/lang/String;)V", "fragment");
 JavaSide.Call(flights, "setRoute.(Ljava/lang/String;)V", "flights");
@@ -35,7 +35,7 @@ var flightsEntry = (IntPtr)JavaSide.Call(state.Handle, "createBackStackEntry.(La
 JavaSide.Call(state.Handle, "pushWithTransition.(" + Entry + ")V", flightsEntry);
 Print(state);
 
-// N2: the managed side pushes, completes transitions, navigates and pops.
+// The managed side pushes, completes transitions, navigates and pops.
 Console.WriteLine("Managed side: MarkTransitionComplete(flights), Push(details), PushWithTransition(releases):");
 state.MarkTransitionComplete(Entries(state)[0]);
 var details = state.CreateBackStackEntry(new NavDestination("fragment") { Route = "details" }, null);

@@ -32,7 +32,7 @@ var page = ConsoleScreen.OnUi(() => new ContentPage { Title = "Barcode example",
 ConsoleScreen.Start(ConsoleScreen.OnUi(() => new ExampleApp(page)));
 Show("the app's page");
 
-// B1: the camera scanner with its scanning page; the camera sees a QR code.
+// The camera scanner with its scanning page; the camera sees a QR code.
 var camera = new CameraBarcodeScanner { Options = new BarcodeScannerOptions { ParentPage = page } };
 camera.InitDevice();
 camera.OnData += (s, e) => Report("Camera", e);
@@ -51,7 +51,7 @@ Console.WriteLine($"camera frame: {qr.Width}x{qr.Height} QR code");
 ConsoleScreen.Find<CameraBarcodeReaderView>("cameraBarcodeReaderView").ShowFrame(qr.Pixels, qr.Width, qr.Height).Wait();
 Show("after the scan (the scanning page has closed)");
 
-// B4: a Zebra DataWedge broadcast.
+// A Zebra DataWedge broadcast.
 var zebra = new ZebraScanner();
 zebra.InitDevice(new BarcodeScannerOptions());
 zebra.OnData += (s, e) => Report("Zebra", e);
@@ -63,7 +63,7 @@ Console.WriteLine("DataWedge sends: " + dataWedge);
 Android.App.Application.Context.SendBroadcast(dataWedge);
 ConsoleScreen.Settle();
 
-// B5: a Newland broadcast with two barcodes.
+// A Newland broadcast with two barcodes.
 var newland = new NewlandScanner();
 newland.InitDevice(new BarcodeScannerOptions());
 newland.OnData += (s, e) => Report("Newland", e);

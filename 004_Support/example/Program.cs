@@ -31,7 +31,7 @@ var app = ConsoleScreen.OnUi(() => new Application());
 ValnoFen.Support.Initialize(app, "en", "ValnoFen.Resources.SupportResources", logger, new List<LogAction>(), db);
 ValnoFen.Support.barcodeScanner = new CameraBarcodeScanner { Options = new BarcodeScannerOptions() };
 
-// S1: the licence page; the key comes from the scanning page's simulate button.
+// The licence page; the key comes from the scanning page's simulate button.
 var licence = new LicenseData
 {
     serviceUrl = licenceUrl,
@@ -55,7 +55,7 @@ foreach (var alert in ConsoleScreen.Alerts)
     logger.LogError("Licence refused", new Exception(alert.Message));
 ConsoleScreen.Ok();
 
-// S2: the log viewer over the rows logged so far.
+// The log viewer over the rows logged so far.
 logger.LogInfo("Log viewer opened");
 ConsoleScreen.OnUi(() => { _ = licensePage.Navigation.PushAsync(new LogViewerPage(db, 34)); });
 ConsoleScreen.Settle();

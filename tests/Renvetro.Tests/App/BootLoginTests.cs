@@ -8,7 +8,7 @@ using Xunit;
 namespace Renvetro.Tests.App;
 
 /// <summary>
-/// R1 boot, R2 main-page init, R3 login.
+/// Boot, main-page init and login.
 /// </summary>
 public class BootLoginTests : AppTest
 {

@@ -12,11 +12,11 @@ using Xunit;
 namespace Renvetro.Tests.App;
 
 /// <summary>
-/// The main page's jobs (R4–R13) through the app's real start and the backend stand-in.
+/// The main page through the app's real start and the backend stand-in.
 /// </summary>
-public class MainJobsTests : AppTest
+public class MainPageTests : AppTest
 {
-    public MainJobsTests(BackendFixture backend) : base(backend)
+    public MainPageTests(BackendFixture backend) : base(backend)
     {
     }
 
@@ -54,7 +54,7 @@ public class MainJobsTests : AppTest
     }
 
     [Fact]
-    public void R4_SavedUsersAreAddedListedDeletedAndLogIn()
+    public void SavedUsersAreAddedListedDeletedAndLogIn()
     {
         StartApp(s => s.IsMultiUserMode = true);
         Assert.True(Visible("lbEmptySavedUserList"));
@@ -83,7 +83,7 @@ public class MainJobsTests : AppTest
     }
 
     [Fact]
-    public void R5_ServiceCodesSwitchServersLoggingAndSetup()
+    public void ServiceCodesSwitchServersLoggingAndSetup()
     {
         StartApp();
         var server = Server.BaseAddress;
@@ -111,7 +111,7 @@ public class MainJobsTests : AppTest
     }
 
     [Fact]
-    public void R5_DemoCodesLogInTheDemoUsers()
+    public void DemoCodesLogInTheDemoUsers()
     {
         StartApp();
         LoginUntilExpired("1234", "", "Belgie");
@@ -122,7 +122,7 @@ public class MainJobsTests : AppTest
     }
 
     [Fact]
-    public void R6_SelectedFlightsShowTheirDetails()
+    public void SelectedFlightsShowTheirDetails()
     {
         StartApp();
         LoggedIn("B1000001");
@@ -152,7 +152,7 @@ public class MainJobsTests : AppTest
     }
 
     [Fact]
-    public void R7_BoxesShowAndRefresh()
+    public void BoxesShowAndRefresh()
     {
         StartApp(s => { s.IsControlSettingsByInAppSetup = true; s.PasboxRefreshTime = 300; });
         LoginUntilExpired("jan.peeters", "Duif2024", "Belgie");
@@ -176,7 +176,7 @@ public class MainJobsTests : AppTest
     }
 
     [Fact]
-    public void R8_TrainingResultsOfDepotsAndRange()
+    public void TrainingResultsOfDepotsAndRange()
     {
         LoggedInWithDepots();
         ConsoleScreen.Tap("imageFilter");
@@ -202,7 +202,7 @@ public class MainJobsTests : AppTest
     }
 
     [Fact]
-    public async Task R9_TrainingRaceStartsAndTheClockTicks()
+    public async Task TrainingRaceStartsAndTheClockTicks()
     {
         LoggedInWithDepots();
         ConsoleScreen.Tap("imageFilter");
@@ -228,7 +228,7 @@ public class MainJobsTests : AppTest
     }
 
     [Fact]
-    public void R10_ReleasesOfAFlightOpenInTheBrowser()
+    public void ReleasesOfAFlightOpenInTheBrowser()
     {
         StartApp();
         LoggedIn("B1000001");
@@ -248,7 +248,7 @@ public class MainJobsTests : AppTest
     }
 
     [Fact]
-    public async Task R11_FreeAccountShowsItsLinks()
+    public async Task FreeAccountShowsItsLinks()
     {
         StartApp();
         LoginUntilExpired("els.gratis", "Gratis1", "Belgie");
@@ -261,7 +261,7 @@ public class MainJobsTests : AppTest
         var file = Path.GetTempFileName();
         File.WriteAllText(file, data.ToString());
         await using var bare = await Renvetro.Backend.BackendServer.StartAsync(dataFile: file);
-        StartApp(s => { s.DeviceID = "R11"; s.URLPool = new List<string> { bare.BaseAddress + "pas/api/" }; });
+        StartApp(s => { s.DeviceID = "free-account-device"; s.URLPool = new List<string> { bare.BaseAddress + "pas/api/" }; });
         LoginUntilExpired("els.gratis", "Gratis1", "Belgie");
         Assert.Equal("No info available", Text("lbTitleLinks"));
         Assert.Equal(0, Rows("lvLinks"));
@@ -274,7 +274,7 @@ public class MainJobsTests : AppTest
     }
 
     [Fact]
-    public async Task R12_PushShowsAnAlertOnceAndReloadsFlights()
+    public async Task PushShowsAnAlertOnceAndReloadsFlights()
     {
         // The push manager outlives the apps that earlier tests started in this process: drop their handlers.
         foreach (var field in typeof(PushManager).GetFields(BindingFlags.Instance | BindingFlags.NonPublic).Where(f => typeof(Delegate).IsAssignableFrom(f.FieldType)))
@@ -297,7 +297,7 @@ public class MainJobsTests : AppTest
     }
 
     [Fact]
-    public void R13_InfoOpensTheInfoLinkAndUploadsTheLogs()
+    public void InfoOpensTheInfoLinkAndUploadsTheLogs()
     {
         StartApp(s => s.IsSimulatingLoggingAPI = false);
         LoggedIn("B1000001");

@@ -8,11 +8,11 @@ using Xunit;
 namespace Renvetro.Tests.App;
 
 /// <summary>
-/// R14–R16: the AboutPage, SetupPage and UserSetupPage, opened from the MainPage as a user does.
+/// The AboutPage, SetupPage and UserSetupPage, opened from the MainPage as a user does.
 /// </summary>
-public class PageJobsTests : AppTest
+public class SettingsPagesTests : AppTest
 {
-    public PageJobsTests(BackendFixture backend) : base(backend)
+    public SettingsPagesTests(BackendFixture backend) : base(backend)
     {
     }
 

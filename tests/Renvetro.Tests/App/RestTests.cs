@@ -13,11 +13,11 @@ using Xunit;
 namespace Renvetro.Tests.App;
 
 /// <summary>
-/// R17–R19: the app's REST helpers (RESTApi, RestHandler's fail-over, the settings from the server) on a started app.
+/// The app's REST helpers (RESTApi, RestHandler's fail-over, the settings from the server) on a started app.
 /// </summary>
-public class RestJobsTests : AppTest
+public class RestTests : AppTest
 {
-    public RestJobsTests(BackendFixture backend) : base(backend)
+    public RestTests(BackendFixture backend) : base(backend)
     {
     }
 
