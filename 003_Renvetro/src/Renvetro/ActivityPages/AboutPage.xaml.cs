@@ -156,13 +156,13 @@ public partial class AboutPage : ContentPage
             App.appSettings.DeviceID :
             $"[{App.appSettings.DeviceID.Substring(0, 4)}][{App.appSettings.DeviceID.Substring(App.appSettings.DeviceID.Length - 4, 4)}]";
 
-        string sDummy = translator.GetTranslation("AppDeviceID", defaultValue: "App ID");
+        string sDevice = translator.GetTranslation("AppDeviceID", defaultValue: "App ID");
         if (App.appSettings.IsRunningInDummyMode)
         {
-            sDummy += "(D)";
+            sDevice += "(D)";
         }
         content.AppendFormat("<tr><td><b>{0}</b></td><td>{1}</td></tr>",
-                sDummy, str);
+                sDevice, str);
 
         str = App.appSettings.IsCompleteAppIDShown ?
             App.appSettings.ClientID :
