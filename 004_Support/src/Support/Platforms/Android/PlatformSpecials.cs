@@ -21,7 +21,7 @@ namespace Support
         {
             const int ResultCodeRequestManageExternalAccessPermission = 3;
 
-            isExternalAccessPermissionGranted = (int)Build.VERSION.SdkInt < 30 || Android.OS.Environment.IsExternalStorageManager;
+            isExternalAccessPermissionGranted = Build.VERSION.SdkInt < BuildVersionCodes.R || Android.OS.Environment.IsExternalStorageManager;
             if (!isExternalAccessPermissionGranted)
             {
                 var uri = Android.Net.Uri.Parse("package:" + Microsoft.Maui.ApplicationModel.AppInfo.Current.PackageName);
